@@ -6,6 +6,8 @@ namespace TestJava
 {
     public class ArgumentsValues
     {
+        public const int NoError = 0;
+
         private string[] args, processedArgs;
 
         private bool helpTriggered;

@@ -28,9 +28,16 @@ namespace TestJava
             this.inputIsSourceCode = inputIsSourceCode;
             this.output = output;
             this.referenceOutput = reference;
-            // Any SourceCode value other than No marks the test as JavaClass.
-            vrstaTesta = inputIsSourceCode == SourceCode.No ? VrstaTesta.Default : VrstaTesta.JavaClass;
+            // Any SourceCode value other than None marks the test as Methods.
+            vrstaTesta = inputIsSourceCode == SourceCode.None ? VrstaTesta.IO : VrstaTesta.Methods;
         }
+
+        public const int OK = 0;
+        public const int OtpuputNotMatch = 1;
+        public const int RuntimeerrorInUserCode = 3;
+        public const int TestCaseMissing = 5;
+        public const int CompilationFailed = 100;
+        public const int TimeOut = 137;
 
         public static int[] ValidResultCodes = { 0, 1, 3, 5, 100, 137 };
 
@@ -56,7 +63,7 @@ namespace TestJava
         public string Input { get { return input; } }
         public string Output { get { return output; } }
         public string ReferenceOutput { get { return referenceOutput; } }
-        public bool InputIsSourceCode { get { return inputIsSourceCode != SourceCode.No; } }
+        public bool InputIsSourceCode { get { return inputIsSourceCode != SourceCode.None; } }
         public VrstaTesta VrstaTesta { get { return vrstaTesta; } set { vrstaTesta = value; } }
     }
 

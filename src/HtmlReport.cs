@@ -93,7 +93,7 @@ namespace TestJava
             if (processResults == null)
                 return false;
             foreach (ProcessResult pr in processResults) 
-                if (pr != null && pr.VrstaTesta != VrstaTesta.INOUT)
+                if (pr != null && pr.VrstaTesta != VrstaTesta.IO)
                     return false;
             return true;
         }
