@@ -295,7 +295,7 @@ namespace TestJava
 				// ugotovimo, če so v mapi s testi testni razredi
 				int versionTestClasses					= 1;
 			    string verzijaTestnihPrimerov			= "V/I";
-				bool foundTestClasses					= DetectTestClasses(mapaTestiranje, testClassPattern);
+				bool foundTestClasses					= DetectTestClasses(mapaTestiranje, ref testClassPattern);
 				if (foundTestClasses) {
 						versionTestClasses				= 2;
 				    verzijaTestnihPrimerov				= "test classes";
@@ -1241,12 +1241,9 @@ namespace TestJava
 							return null;
 					}
 
-				// privzeto so testi v trenutni mapi
-				String[] calcTestFiles  = Files.GetTestFiles (mapaTestiranje, testProgramPattern);
-				// This check can fall back to a program pattern found in the folder, while
-				// calcTestFiles uses only the given pattern. If the two disagree, calcTestFiles
-				// can be empty even though the check passed.
-				bool providedTests 		= DetectTestClasses(mapaTestiranje, testProgramPattern);
+				// The check can fall back to a program pattern found in the folder; that pattern
+				// is handed back and used for the test files from here on.
+				bool providedTests 		= DetectTestClasses(mapaTestiranje, ref testProgramPattern);
 				if (!providedTests) {
 					if (mapaTestiranje.Equals (".")) {
 						Console.WriteLine ("[Napaka]: v trenutni mapi ni testnih programov {0}.", testProgramPattern);
@@ -1257,6 +1254,8 @@ namespace TestJava
 					return null;
 				}		
 
+				// privzeto so testi v trenutni mapi
+				String[] calcTestFiles  = Files.GetTestFiles (mapaTestiranje, testProgramPattern);
 					stevecRazredov					    = calcTestFiles.Length;
 				if (singleTest && singleTestIndex > stevecRazredov) {
 					Console.WriteLine ("[Napaka]: testni primer st. {0} ne obstaja!", singleTestIndex);
@@ -1579,12 +1578,11 @@ namespace TestJava
 
 	// DETEKCIJA RAZREDOV ZA TESTIRANJE
 	// preveri ali v mapi obstajajo testni programi
-	private static bool DetectTestClasses (string mapaTestniProgrami, string testClassPattern) {
+	private static bool DetectTestClasses (string mapaTestniProgrami, ref string testClassPattern) {
 		string[] testniProgrami = Files.GetTestFiles (mapaTestniProgrami, testClassPattern);
 		if (testniProgrami == null || testniProgrami.Length == 0) {
 			string vzorec = Files.AcquireProgramPattern (mapaTestniProgrami, Parametri.ProgramExtension);
-			// The fallback pattern only changes the local copy; the caller's pattern is not
-			// altered.
+			// The fallback pattern is handed back to the caller.
 			if (vzorec != null) {
 				testClassPattern = vzorec;
 				testniProgrami = Files.GetTestFiles (mapaTestniProgrami, testClassPattern);
