@@ -424,7 +424,7 @@ namespace TestJava
 							}
 						}
 						// An empty array means a compile error. A null result falls through to the
-						// else branch, where summing gives 0 and counting the tests would throw.
+						// else branch, where summing and counting the tests both give 0.
 						if (rezultatiTestov != null && rezultatiTestov.Length == 0) {
 							// program se ni prevedel
 
@@ -1597,9 +1597,12 @@ namespace TestJava
 
 	// število izvedenih testov
 	private static int SteviloIzvedenihTestov (ProcessResult[] processResults) {
+		// A null result means that nothing was run. A null slot means a test that was never run
+		// or that failed with an exception, so it is not counted either.
+		if (processResults == null) {
+			return 0;
+		}
 		int steviloIzvedenihTestov = 0;
-		// A null slot means a test that was never run or that failed with an exception, so it is
-		// not counted.
 		foreach (ProcessResult element in processResults) {
 			if (element != null) {
 				steviloIzvedenihTestov++;
