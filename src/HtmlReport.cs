@@ -408,9 +408,9 @@ namespace TestJava
                         mapa, vpisneStevilke[2], Path.DirectorySeparatorChar, Path.GetFileName(this.fileName));
                     // The anchor groups reports into tables of SteviloStudentovNaTabelo entries
                     // using integer division. For example, report 23 with 10 per table links to
-                    // groupId2. With the default -1 the division yields 0.
+                    // groupId2, and report 20 to groupId1. With the default -1 the division yields 0.
                     String linkGlavno = String.Format("{0}{1}#groupId{2}",
-                        mapa, Parametri.HtmlAssessmentReportName, zapStevilkaPorocila / Parametri.SteviloStudentovNaTabelo);
+                        mapa, Parametri.HtmlAssessmentReportName, (zapStevilkaPorocila - 1) / Parametri.SteviloStudentovNaTabelo);
 
                     outputFile.WriteLine("        <table id=\"nasredini\" class=\"tableBase tableResults\">");
                     outputFile.WriteLine("            <tbody>");
