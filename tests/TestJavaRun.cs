@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
+
+// the tests start JVMs with time limits: one at a time keeps the shared machine's timing steady
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TestJava.Tests
 {
