@@ -197,10 +197,9 @@ namespace TestJava
                             }
                             try
                             {
-                                // A large seconds value can overflow the multiplication into a
-                                // negative number, which the check below reports; an out-of-range
-                                // OverflowException from Parse is not caught here.
-                                timeoutInMilis = int.Parse(validTimeout) * mnozitelj;
+                                // A value out of the int range, in Parse or in the multiplication,
+                                // is reported like a value that is not a number.
+                                timeoutInMilis = checked(int.Parse(validTimeout) * mnozitelj);
                                 timeoutSet = true;
                                 if (timeoutInMilis <= 0)
                                 {
@@ -208,7 +207,7 @@ namespace TestJava
                                     statusMessage = "<timeout> mora biti vecji od 0.";
                                 }
                             }
-                            catch (FormatException)
+                            catch (Exception e) when (e is FormatException || e is OverflowException)
                             {
                                 status = 1;
                                 statusMessage = "<timeout> mora biti stevilo.";
@@ -246,7 +245,7 @@ namespace TestJava
                                     statusMessage = "<threads> mora biti v intervalu [1..100].";
                                 }
                             }
-                            catch (FormatException)
+                            catch (Exception e) when (e is FormatException || e is OverflowException)
                             {
                                 status = 1;
                                 statusMessage = "<threads> mora biti stevilo.";
@@ -316,7 +315,7 @@ namespace TestJava
                                     }
                                 }
                             }
-                            catch (FormatException)
+                            catch (Exception e) when (e is FormatException || e is OverflowException)
                             {
                                 status = 2;
                                 statusMessage = "<test case> mora biti stevilo.";
@@ -384,7 +383,7 @@ namespace TestJava
                                     }
                                 }
                             }
-                            catch (FormatException)
+                            catch (Exception e) when (e is FormatException || e is OverflowException)
                             {
                                 status = 2;
                                 statusMessage = "<student assignment> mora biti stevilo.";

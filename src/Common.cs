@@ -320,8 +320,8 @@ namespace TestJava {
           int sResult2 = "Rezultat".Length;
           string loc = new string('-', sResult2 + sPoints);
           Console.WriteLine("{0, " + (sResult - sResult2) + "}{1}", "", loc);
+          Console.Write("{0, " + (sSt + sURL + sSpace + sPriimek + sPline + sDots) + "}", "");
         }
-        Console.Write("{0, " + (sSt + sURL + sSpace + sPriimek + sPline + sDots) + "}", "");
       }
 
       Console.ForegroundColor = statusBarva;

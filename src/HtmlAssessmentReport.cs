@@ -346,9 +346,8 @@ namespace TestJava
                 // At the first student of each later group, the current table is closed and a new
                 // anchored table is opened. For example, with 20 per table, student 21 gives
                 // (21-1)%20 == 0 and skupina = 21/20 = 1, which produces anchor groupId1 and a
-                // comment reading 21-40. The break happens only when that student is not the last
-                // in the list.
-                if ((stStudenta - 1) % Parametri.SteviloStudentovNaTabelo == 0 && stStudenta > 1 && stStudenta < student.Count)
+                // comment reading 21-40. The break happens for the last student in the list too.
+                if ((stStudenta - 1) % Parametri.SteviloStudentovNaTabelo == 0 && stStudenta > 1 && stStudenta <= student.Count)
                 {
                     w.WriteLine(@"            </tbody>");
                     w.WriteLine(@"            </table>");

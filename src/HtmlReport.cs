@@ -153,10 +153,10 @@ namespace TestJava
                 rwords += Parametri.JavaKeywords[i];
             }
 
-            // Each keyword must be followed by one of space, '(', '{', '[', ';', '.' or ':' to
-            // count. That trailing character is part of the match and is kept outside the closing
-            // span, which is why the code below uses Length - 1.
-            rwords = "(" + rwords + ")[ ({[;.:]";
+            // Each keyword must start a word and be followed by one of space, '(', '{', '[', ';',
+            // '.' or ':' to count. That trailing character is part of the match and is kept outside
+            // the closing span, which is why the code below uses Length - 1.
+            rwords = "\\b(" + rwords + ")[ ({[;.:]";
 
             StringBuilder sb = new StringBuilder("");
             // Normalises CRLF to LF so the split yields lines without stray carriage returns.
@@ -389,7 +389,7 @@ namespace TestJava
                 // 0 and 2 are read without a length check.
                 if (vpisneStevilke != null) 
                 {
-                    String imeStudenta = "<napaka>";
+                    String imeStudenta = "&lt;napaka&gt;";
                     if (vpisneStevilke.Length == 3 && vpisneStevilke[1] != null)
                          imeStudenta = vpisneStevilke[1];
                     String zapPoz = "";
@@ -904,7 +904,7 @@ namespace TestJava
             
             String barva = ColorDoesNotCompile;
             String colText = "white";
-            String cssClass = "tableError";
+            String cssClass = "tableCompiler";
 
             // errorText must not be null, because the result of HtmlEncodeText is used without a
             // check.

@@ -55,9 +55,9 @@ namespace TestJava
             // A part of 100 or more overlaps the next weight, so ordering holds only for smaller
             // parts.
             int[] uteziVersionHash = { 1000 * 1000, 10000, 100, 1 };
-            // The version must be followed by a backslash, so only Windows-style paths are parsed;
-            // otherwise an empty JDK is returned.
-            int indz = jdkMapa.IndexOf("\\", index + length);
+            // The version must be followed by a backslash or a slash; otherwise an empty JDK is
+            // returned.
+            int indz = jdkMapa.IndexOfAny(new char[] { '\\', '/' }, index + length);
             if (indz != -1)
             {
                 string verzijaPodnizStub = jdkMapa.Substring(index + length, indz - index - length);

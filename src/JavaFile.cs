@@ -196,7 +196,7 @@ namespace TestJava
                 Environment.Exit(1);
             }
 
-            if (echo == Echo.On) Console.WriteLine("[OK]\n");
+            if (echo == Echo.On && errorMessage == null) Console.WriteLine("[OK]\n");
             return new ReturnValue(exitCodeResult, errorMessage);
         }
 
@@ -284,8 +284,8 @@ namespace TestJava
                     string vhodniPodatki = txtFileReader.ReadToEnd();
                     txtFileReader.Close();
                     
-                    // On Linux the program may exit before reading all input, so writing can hit a
-                    // broken pipe; the failure is recorded and later skips proc.Close.
+                    // The program may exit before reading all input, so writing can hit a broken
+                    // pipe; the failure is recorded and later skips proc.Close.
                     if (SystemInfo.IsLinux)
                     {
                         try
@@ -302,10 +302,17 @@ namespace TestJava
                     } 
                     else
                     {
-                        writer.Write(vhodniPodatki);
-                        // Closing stdin sends end-of-file, without which a program reading to the
-                        // end of input would wait until the timeout.
-                        writer.Close();
+                        try
+                        {
+                            writer.Write(vhodniPodatki);
+                            // Closing stdin sends end-of-file, without which a program reading to
+                            // the end of input would wait until the timeout.
+                            writer.Close();
+                        }
+                        catch (System.IO.IOException)
+                        {
+                            writeToStreamOk = false;
+                        }
                     }
                 }
                 proc.WaitForExit();
@@ -419,12 +426,13 @@ namespace TestJava
                             string imeSlike2 = folderReferenceTesti;
 
                             /* --- move image ---- */
-                            FileInfo result = new FileInfo(folderJavaApp);
+                            FileInfo result = new FileInfo(folderJavaApp.Trim().Equals("") ? "." : folderJavaApp);
                             FileInfo expected = new FileInfo(mapaResults);
 
-                            // The program writes its image into its own folder; it is moved to the
-                            // results folder only when the two differ, replacing any older file.
-                            if (result.FullName != expected.FullName)
+                            // The program writes its image into its own folder (the current one when
+                            // the path has none); it is moved to the results folder only when the
+                            // two differ, trailing separators aside, replacing any older file.
+                            if (result.FullName.TrimEnd(Path.DirectorySeparatorChar) != expected.FullName.TrimEnd(Path.DirectorySeparatorChar))
                             {
                                 string prvotnoIme = Path.Combine(folderJavaApp,imeSlike);
                                 try {
@@ -457,7 +465,7 @@ namespace TestJava
                 }
                 else
                 {
-                    if (exitCodeResult == 5)
+                    if (outputReferenceFile == null)
                     {
                         errorMessage = "Referenčna datoteka <" + folderReferenceTesti + "> ne obstaja!";
                     }

@@ -901,11 +901,12 @@ namespace TestJava
 				string options		  = string.Format ("{0}{1}{2}", addOptJava, (addOptJava == null ? "" : " "), Files.QuotedPath(path));
 
 
-				// A missing source file ends the whole process, even in assessment mode with
-				// several students.
+				// A missing source file ends the process when one program is tested; in assessment
+				// mode only this student is left without results.
 				if (!File.Exists(path)) {
 					Console.WriteLine ("[Napaka]: datoteka <"+ path+ "> ne obstaja.");
-					Environment.Exit(1);
+					if (echo == Echo.On) Environment.Exit(1);
+					return null;
 				}
 
 				// priprava procesa javac
@@ -1007,18 +1008,6 @@ namespace TestJava
 				}
 
 
-				// preveri ali se testira en primer ali cel sklop
-				if (singleTest && singleTestIndex > steviloVhodov) {
-					Console.WriteLine ("[Napaka]: testni primer st. {0} ne obstaja!", singleTestIndex);
-					return null;
-				}
-
-				// ali se testira interval testov
-				if (intervalTest && Math.Max(testInterval.Start, testInterval.End) > steviloVhodov) {
-					Console.WriteLine ("[Napaka]: testni interval {0}-{1} je zunaj meja!", testInterval.Start, testInterval.End);
-					return null;
-				}
-
 				// заголовок
 				if (echo == Echo.On) {
 					if (!singleTest) {
@@ -1050,6 +1039,18 @@ namespace TestJava
 					datotekeVhodov  = testFiles;
 					steviloVhodov   = testFiles.Length;
 					parametriProgramov = new string[steviloVhodov];
+				}
+
+				// preveri ali se testira en primer ali cel sklop
+				if (singleTest && singleTestIndex > steviloVhodov) {
+					Console.WriteLine ("[Napaka]: testni primer st. {0} ne obstaja!", singleTestIndex);
+					return null;
+				}
+
+				// ali se testira interval testov
+				if (intervalTest && Math.Max(testInterval.Start, testInterval.End) > steviloVhodov) {
+					Console.WriteLine ("[Napaka]: testni interval {0}-{1} je zunaj meja!", testInterval.Start, testInterval.End);
+					return null;
 				}
 
 				ProcessResult[] rezultatiTestov = new ProcessResult[steviloVhodov];

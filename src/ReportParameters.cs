@@ -49,6 +49,7 @@ namespace TestJava
                     sb.Append(reportID[i] + ", ");
                 sb.Append("]");
             }
+            sb.Append("\n");
             sb.AppendFormat("-- NoHtmlReport: {0}\n", noHtmlReport);
             sb.Append("\n");
             return sb.ToString();

@@ -123,6 +123,8 @@ namespace TestJava
             if (pal.Entries.Length != 0)
             {
                 Console.WriteLine("[Opozorilo]: png slika {0} ima paleto.", ime);
+                slika.Dispose();
+                imageStreamSource.Close();
                 return null;
             }
 
@@ -175,6 +177,7 @@ namespace TestJava
                 return null;
             }
 
+            slika.Dispose();
             imageStreamSource.Close();
             return new Slika(imageRgbData, alpha, width, height, widthDIP, heightDIP, dpiX, dpiY, bpp, path);
         }

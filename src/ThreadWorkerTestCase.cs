@@ -140,8 +140,8 @@ namespace TestJava {
                     StreamReader testInputStream = new StreamReader(datotekaTestneVhodneVrednosti);
                     testInput = testInputStream.ReadToEnd();
                     testInputStream.Close();
-                    // On Linux a write to a process that has already exited can throw IOException;
-                    // it is recorded as a broken pipe, and Close is then skipped at the end.
+                    // A write to a process that has already exited can throw IOException; it is
+                    // recorded as a broken pipe, and Close is then skipped at the end.
                     if (SystemInfo.IsLinux) {
                         try {
                             toA.AutoFlush = true;
@@ -153,8 +153,13 @@ namespace TestJava {
                         }
                     }
                     else {
-                        toA.Write(testInput);
-                        toA.Close();
+                        try {
+                            toA.Write(testInput);
+                            toA.Close();
+                        }
+                        catch (IOException) {
+                            brokenPipe = true;
+                        }
                     }
                 }
 

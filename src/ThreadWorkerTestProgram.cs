@@ -111,8 +111,8 @@ namespace TestJava {
                 catch (Exception e) {
                     Console.WriteLine("The file could not be read:");
                     Console.WriteLine(e.Message);
-                    // A test program that cannot be read ends the whole process with exit code 0.
-                    Environment.Exit(0);
+                    // A test program that cannot be read leaves this test without a result.
+                    return;
                 }
 
                 String testerMainClassPath = mapaTestniProgrami;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -29,9 +30,11 @@ namespace TestJava.Tests
             using (TestJavaRun run = new TestJavaRun())
             {
                 PripraviStudente(run);
+                run.Pisi("studenti/63200004/opis.txt", "");
 
                 string izhod;
                 Assert.Equal(0, run.Zazeni(out izhod, "-o", "studenti", "testi", "rez", "-t", "5s"));
+                Assert.Contains("[Napaka]: datoteka <studenti/63200004/Naloga.java> ne obstaja.", izhod);
                 Assert.Contains("[INFO] Maksimalno stevilo tock", izhod);
                 Assert.Contains("[Prva naloga]", izhod);
                 Assert.Matches(@"2/ 2\s+10\r?\n", izhod);
@@ -69,6 +72,24 @@ namespace TestJava.Tests
                 Assert.Equal(new[] { "a,,100", "b,,50" }, csv.Skip(1).OrderBy(v => v));
                 Assert.Contains("testni razredi", run.Beri("rez/ocene.html"));
             }
+        }
+
+        [Fact]
+        public void ResultOnItsOwnLineIsIndentedOnce()
+        {
+            Student student = new Student("/s/a", "a") { VsotaIzvedenih = 1, StIzvedenih = 2 };
+            StringWriter izpis = new StringWriter();
+            TextWriter konzola = Console.Out;
+            Console.SetOut(izpis);
+            try
+            {
+                Common.IzpisiPostavkoOcena(1, student, true, false, ConsoleColor.Green, ConsoleColor.Gray);
+            }
+            finally
+            {
+                Console.SetOut(konzola);
+            }
+            Assert.Equal(new string(' ', 50) + string.Format("{0,15}{1,15}", " 1/ 2", 50), izpis.ToString().TrimEnd());
         }
 
         [Fact]

@@ -91,6 +91,12 @@ namespace TestJava.Tests
                 Assert.Contains("izhod01.txt... [+]", izhod);
                 Assert.Contains("izhod02.txt... [-]", izhod);
                 Assert.False(File.Exists(run.Pot("rez/porocilo.html")));
+
+                run.Zazeni(out izhod, "Pozdrav", "t", "rez", "-t", "5s", "-p", "2");
+                Assert.Contains("izhod02.txt... [-]", izhod);
+                Assert.Contains("Adijo", izhod);
+                run.Zazeni(out izhod, "Pozdrav", "t", "rez", "-t", "5s", "-p", "2-2");
+                Assert.Contains("Rezutat: 0/1 (0%)", izhod);
             }
         }
 
@@ -134,6 +140,14 @@ namespace TestJava.Tests
                 Assert.Contains("24", izhod.Substring(referenca));
                 Assert.False(File.Exists(run.Pot("rez/porocilo.html")));
             }
+        }
+
+        [Fact]
+        public void JdkVersionIsReadFromAFolderPathWithSlashes()
+        {
+            JDKI jdk = JDKI.createJDK("/usr/lib/jvm/jdk1.8.0_60/bin/");
+            Assert.Equal(1080060, jdk.VersionHash);
+            Assert.Equal("SE 8", jdk.ProductVersion);
         }
 
         [Fact]

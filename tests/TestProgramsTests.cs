@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -12,6 +13,32 @@ namespace TestJava.Tests
         static string TestniProgram(string ime, string klic)
         {
             return "public class " + ime + " { public static void main(String[] a) { System.out.println(" + klic + "); } }\n";
+        }
+
+        // a graphics test program TestNN that draws a red square at (10, 10) and saves rezultatNN.png
+        static string GrafickiTest(string nn)
+        {
+            return @"import java.awt.*;
+import java.awt.image.BufferedImage;
+import java.io.File;
+import javax.imageio.ImageIO;
+import javax.swing.JPanel;
+public class Test" + nn + @" extends JPanel {
+    protected void paintComponent(Graphics g) {
+        g.setColor(Color.WHITE);
+        g.fillRect(0, 0, 40, 40);
+        g.setColor(Color.RED);
+        g.fillRect(10, 10, 10, 10);
+    }
+    public static void main(String[] args) throws Exception {
+        BufferedImage slika = new BufferedImage(40, 40, BufferedImage.TYPE_INT_RGB);
+        Graphics2D g = slika.createGraphics();
+        new Test" + nn + @"().paintComponent(g);
+        g.dispose();
+        ImageIO.write(slika, ""png"", new File(""rezultat" + nn + @".png""));
+    }
+}
+";
         }
 
         // a red square at (x, 10) on a white 40 x 40 canvas, as the graphics test program draws it
@@ -38,27 +65,7 @@ namespace TestJava.Tests
                 run.Pisi("testi/izhod01.txt", "5\n");
                 run.Pisi("testi/Test02.java", TestniProgram("Test02", "Kalkulator.vsota(2, 2)"));
                 run.Pisi("testi/izhod02.txt", "5\n");
-                run.Pisi("testi/Test03.java", @"import java.awt.*;
-import java.awt.image.BufferedImage;
-import java.io.File;
-import javax.imageio.ImageIO;
-import javax.swing.JPanel;
-public class Test03 extends JPanel {
-    protected void paintComponent(Graphics g) {
-        g.setColor(Color.WHITE);
-        g.fillRect(0, 0, 40, 40);
-        g.setColor(Color.RED);
-        g.fillRect(10, 10, 10, 10);
-    }
-    public static void main(String[] args) throws Exception {
-        BufferedImage slika = new BufferedImage(40, 40, BufferedImage.TYPE_INT_RGB);
-        Graphics2D g = slika.createGraphics();
-        new Test03().paintComponent(g);
-        g.dispose();
-        ImageIO.write(slika, ""png"", new File(""rezultat03.png""));
-    }
-}
-");
+                run.Pisi("testi/Test03.java", GrafickiTest("03"));
                 Narisi(run.Pot("testi/izhod03.png"), 40, 15);
 
                 string izhod;
@@ -74,6 +81,35 @@ public class Test03 extends JPanel {
                 Assert.Contains("src=\"rezultat03.png\"", porocilo);
                 Assert.Contains("testi/izhod03.png\"", porocilo);
                 Assert.Contains("Ujemanje", porocilo);
+            }
+        }
+
+        [Fact]
+        public void GraphicsImageIsFoundInTheCurrentFolderAndInTheProgramFolderGivenWithASeparator()
+        {
+            using (TestJavaRun run = new TestJavaRun())
+            {
+                run.Pisi("Test01.java", GrafickiTest("01"));
+                Narisi(run.Pot("izhod01.png"), 40, 10);
+                Directory.CreateDirectory(run.Pot("rez"));
+                Assert.Equal(0, JavaFile.Compile("javac", "Test01.java", run.Mapa, ExitOnError.No, Echo.Off, 30000).status);
+                JavaFile java = new JavaFile("java", 10000);
+
+                ReturnValue vMapiPrograma = java.Execute(run.Pot("Test01.java"), "Test01", null, run.Mapa, run.Mapa + Path.DirectorySeparatorChar, 0, VrstaTesta.Graphics, "Test*.java");
+                Assert.Equal(0, vMapiPrograma.status);
+
+                string mapa = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(run.Mapa);
+                try
+                {
+                    ReturnValue vTrenutniMapi = java.Execute("Test01.java", "Test01", null, run.Mapa, run.Pot("rez"), 0, VrstaTesta.Graphics, "Test*.java");
+                    Assert.Equal(1.0, ((ImageReturnValue)vTrenutniMapi).Matching, 6);
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(mapa);
+                }
+                Assert.True(File.Exists(run.Pot("rez/rezultat01.png")));
             }
         }
 
