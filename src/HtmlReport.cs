@@ -532,13 +532,13 @@ namespace TestJava
                         hoverClass = "hoverImage";
                     }
                     break;
-                case ProcessResult.OtpuputNotMatch:
+                case ProcessResult.OutputNotMatch:
                     barva = ColorError;
                     borderBarva = ErrorTableBorder;
                     cssClass = "tableError";
                     hoverClass = "hoverErr";
                     break;
-                case ProcessResult.RuntimeerrorInUserCode:
+                case ProcessResult.RuntimeErrorInUserCode:
                     barva = ColorRuntimeError;
                     borderBarva = RuntimeTableBorder;
                     cssClass = "tableRuntime";
@@ -791,7 +791,7 @@ namespace TestJava
 
                 // The reference output is listed only for an output mismatch. For graphics tests
                 // the reference image is already shown above.
-                if (result.Status == ProcessResult.OtpuputNotMatch) {
+                if (result.Status == ProcessResult.OutputNotMatch) {
                     outputFile.WriteLine("                    <tr>");
                     outputFile.WriteLine("                    <td>Referenčni izhod</td>");
                     outputFile.WriteLine("                        <td class=\"texttt\">");
@@ -1001,7 +1001,7 @@ namespace TestJava
             // console colour.
             if (pr.Status == ProcessResult.OK)
                 Console.ForegroundColor = ConsoleColor.Green;
-            else if ((pr.Status == ProcessResult.OtpuputNotMatch) || (pr.Status == ProcessResult.RuntimeerrorInUserCode))
+            else if ((pr.Status == ProcessResult.OutputNotMatch) || (pr.Status == ProcessResult.RuntimeErrorInUserCode))
                 Console.ForegroundColor = ConsoleColor.Red;
             Console.Write("IZHOD ");
             Console.ResetColor();

@@ -384,7 +384,7 @@ namespace TestJava
                     }
                     else
                     {
-                        exitCodeResult = 5;
+                        exitCodeResult = ProcessResult.TestCaseMissing;
                     }
                 }
 
@@ -407,13 +407,13 @@ namespace TestJava
                     // comparison.
                     if (procTimeout || linuxExitOk)
                     {
-                        exitCodeResult = 137;
+                        exitCodeResult = ProcessResult.TimeOut;
                         errorMessage = "Časovna prekoračitev!";
                     }
                     else
                         if (windowsExitOk)
                         {
-                            exitCodeResult = 3;
+                            exitCodeResult = ProcessResult.RuntimeErrorInUserCode;
                             errorMessage = stdErrorOutput;
                         }
                         else
@@ -451,14 +451,14 @@ namespace TestJava
                             {
                                 // A missing image returns early, so proc.Close below is skipped
                                 // for this path.
-                                return new ReturnValue(5, "Manjka slika", outputC +" "+  imeSlike2);
+                                return new ReturnValue(ProcessResult.TestCaseMissing, "Manjka slika", outputC +" "+  imeSlike2);
                             }
 
                             double frac = candidateImage.primerjajSliki(referenceImage);
 
                             int[] resolution = {referenceImage.Width, referenceImage.Height};
 
-                            exitCodeResult = 0;
+                            exitCodeResult = ProcessResult.OK;
                             return new ImageReturnValue(exitCodeResult, outputC, imeSlike2, resolution, frac, izvedbeniCasMili);
                         }
 
@@ -471,24 +471,24 @@ namespace TestJava
                     }
                     else if (!procTimeout && !linuxExitOk && !windowsExitOk && candidateOutput.Equals(outputReferenceFile))
                     {
-                        exitCodeResult = 0;
+                        exitCodeResult = ProcessResult.OK;
                         errorMessage = candidateOutput;
                     }
                     else if ( procTimeout || linuxExitOk )
                     {
-                        exitCodeResult = 137;
+                        exitCodeResult = ProcessResult.TimeOut;
                         errorMessage = "Časovna prekoračitev!";
                     }
                     else if (windowsExitOk)
                     {
-                        exitCodeResult = 3;
+                        exitCodeResult = ProcessResult.RuntimeErrorInUserCode;
                         // Both streams are returned so the report shows what was printed before
                         // the exception.
                         errorMessage = candidateOutput + stdErrorOutput;
                     }
                     else
                     {
-                        exitCodeResult = 1;
+                        exitCodeResult = ProcessResult.OutputNotMatch;
                         errorMessage = candidateOutput;
                     }
                 }

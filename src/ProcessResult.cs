@@ -33,20 +33,20 @@ namespace TestJava
         }
 
         public const int OK = 0;
-        public const int OtpuputNotMatch = 1;
-        public const int RuntimeerrorInUserCode = 3;
+        public const int OutputNotMatch = 1;
+        public const int RuntimeErrorInUserCode = 3;
         public const int TestCaseMissing = 5;
         public const int CompilationFailed = 100;
         public const int TimeOut = 137;
 
-        public static int[] ValidResultCodes = { 0, 1, 3, 5, 100, 137 };
+        public static int[] ValidResultCodes = { OK, OutputNotMatch, RuntimeErrorInUserCode, TestCaseMissing, CompilationFailed, TimeOut };
 
         /// <summary>
-        /// Status 0 scores 1.0; any other status scores 0.0, even codes listed in ValidResultCodes.
+        /// Status OK scores 1.0; any other status scores 0.0, even codes listed in ValidResultCodes.
         /// </summary>
         public virtual double Ocena()
         {
-            if (status == 0)
+            if (status == OK)
                 return 1.0;
             else
                 return 0.0;

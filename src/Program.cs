@@ -782,26 +782,26 @@ namespace TestJava
 				int rezultatTesta = 0;
 				if (!procesTimeouted && !timeouted && !abnormalExit && candidateOutput.Equals(referenceOutputContent)) {
 					success			= true;
-					rezultatTesta	= 0;
+					rezultatTesta	= ProcessResult.OK;
 					Console.ForegroundColor = ConsoleColor.Green;
 					if (echo == Echo.On)
 						Console.WriteLine ("OK");
 					else if (echo == Echo.Limited)
 								rezultatTestaColor = ConsoleColor.Green;
 				} else if (procesTimeouted || timeouted) {
-					rezultatTesta = 137;
+					rezultatTesta = ProcessResult.TimeOut;
 					Console.ForegroundColor = ConsoleColor.Magenta;
 					if (echo == Echo.On)
 						Console.WriteLine ("Timeout");
 					else if (echo == Echo.Limited)	rezultatTestaColor = ConsoleColor.Magenta;
 				} else if (abnormalExit) {
-					rezultatTesta = 3;	// Runtime error
+					rezultatTesta = ProcessResult.RuntimeErrorInUserCode;
 					Console.ForegroundColor = ConsoleColor.Yellow;
 					if (echo == Echo.On)
 						Console.WriteLine ("Napaka med izvajanjem");
 					else if (echo == Echo.Limited) rezultatTestaColor = ConsoleColor.Yellow;
 				} else {
-					rezultatTesta = 1;	// Error
+					rezultatTesta = ProcessResult.OutputNotMatch;
 					Console.ForegroundColor = ConsoleColor.Red;
 					if (echo == Echo.On)
 						Console.WriteLine ("Napaka");

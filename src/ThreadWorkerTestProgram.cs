@@ -94,9 +94,9 @@ namespace TestJava {
             if (result.status != 0) {
                 this.testSuccessCode = ExecutionCode.DoesNotCompile;
                 this.testSuccessDescription = result.description;
-                // A failed compile is stored with status 100, not the numeric value of
-                // DoesNotCompile.
-                processResults[iTestCase] = new ProcessResult(100, testProgram, null, SourceCode.None, result.description, null);
+                // A failed compile is stored with status CompilationFailed, not the numeric value
+                // of DoesNotCompile.
+                processResults[iTestCase] = new ProcessResult(ProcessResult.CompilationFailed, testProgram, null, SourceCode.None, result.description, null);
             } else {
                 String dat = null;
                 try {
@@ -125,7 +125,7 @@ namespace TestJava {
                 this.izvedbeniCasMilis = testResult.IzvedbeniCas; // branje čas trajanja posameznega testa
 
                 switch (testResult.status) {
-                    case 0:
+                    case ProcessResult.OK:
                         if (this.vrstaTesta == VrstaTesta.Graphics) {
                             ImageReturnValue imageReturn = (ImageReturnValue)testResult;
                             graphicScore = imageReturn.Matching;
@@ -145,13 +145,13 @@ namespace TestJava {
                             testSuccessCode = ExecutionCode.OK;
                         }
                         break;
-                    case 1:
+                    case ProcessResult.OutputNotMatch:
                         testSuccessCode = ExecutionCode.Error;
                         break;
-                    case 3:
+                    case ProcessResult.RuntimeErrorInUserCode:
                         testSuccessCode = ExecutionCode.RuntimeError;
                         break;
-                    case 5:
+                    case ProcessResult.TestCaseMissing:
                         testSuccessCode = ExecutionCode.MissingTestOutputFile;
                         // The missing reference name uses a two-digit, one-based number; for
                         // example, iTestCase 4 gives "05".
@@ -164,7 +164,7 @@ namespace TestJava {
                         }
                         
                         break;
-                    case 137:
+                    case ProcessResult.TimeOut:
                         testSuccessCode = ExecutionCode.Timeout;
                         break;
                     default:
@@ -181,11 +181,11 @@ namespace TestJava {
                         int[] dimensions = imgRet.ImageDimensions;
                         double matching = imgRet.Matching;
                         // A graphics result has image details only when the runner returned
-                        // ImageReturnValue. Otherwise status 3 (RuntimeError) is stored, even
+                        // ImageReturnValue. Otherwise status RuntimeErrorInUserCode is stored, even
                         // though testSuccessCode came from the switch.
                         processResults[iTestCase] = new ImageProcessResult(testResult.status, testProgram, dat, SourceCode.Java, testResult.description, testResult.solution, dimensions, matching);                
                     } else {
-                        processResults[iTestCase] = new ProcessResult(3, testProgram, dat, SourceCode.Java, testResult.description, testResult.solution);
+                        processResults[iTestCase] = new ProcessResult(ProcessResult.RuntimeErrorInUserCode, testProgram, dat, SourceCode.Java, testResult.description, testResult.solution);
                     }
                 }
                 else {
