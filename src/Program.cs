@@ -127,10 +127,10 @@ namespace TestJava
 			// pridobitev in obdelava dodatnega parametra -i
 			// predpostavimo, da ta parameter ni naveden
 			bool singleTest = false;
-			int singleTestBarva = -1;
+			int singleTestIndex = -1;
 			if (argumentsValues.SingleTestCase) {
 				singleTest      = true;
-				singleTestBarva = argumentsValues.SelectedTestCase;
+				singleTestIndex = argumentsValues.SelectedTestCase;
 			}
 
 			// pridobitev in obdelava intervalnega testiranja
@@ -145,10 +145,9 @@ namespace TestJava
 
 
 			// prenos spremenljivke za način obdelave
-			int workers = 2 * Environment.ProcessorCount;
 			// This sets one worker by default. Parallel runs are enabled by the JSON
 			// "threads-enabled" key, and a command-line thread count overrides both.
-			workers = 1;			// WKRS1 001
+			int workers = 1;
 
 			// Only the presence of the key matters; its value is ignored.
 			if (JsonSettings.ContainsKey ("threads-enabled")) 
@@ -180,14 +179,14 @@ namespace TestJava
 
 			// DEL4: parametri za prevajanje, izvajanje,...
 			// ========================================================================
-			bool нет_html_отчета		 = argumentsValues.NoHtmlReport;
+			bool brezHtmlPorocila		 = argumentsValues.NoHtmlReport;
 
-			bool skazvisiti_времена_выполнения = false;
+			bool prikaziCaseIzvajanja = false;
 			if (JsonSettings.ContainsKey ("show-times")) 
-				skazvisiti_времена_выполнения = true;
+				prikaziCaseIzvajanja = true;
 
 			if (argumentsValues.DisplayExecutionTimes)
-				skazvisiti_времена_выполнения = true;	
+				prikaziCaseIzvajanja = true;	
 
 			// prenos parametrov ob zagonu programa
 			int izvedbaProgramov   = Parametri.ProgramInterpreted;
@@ -239,10 +238,9 @@ namespace TestJava
 			// potrebni za prevajanje in izvajanje programov
 			// v okolju Java
 			JDKI jdkId = SystemInfo.GetJdkInfo ();
-			string mapaJava_bin			= jdkId.Mapa;
 
 			// začasna mapa
-			string errorFilePath = System.IO.Path.GetTempPath ();
+			string zacasnaMapa = System.IO.Path.GetTempPath ();
 
 			// ========================================================================
 
@@ -284,7 +282,7 @@ namespace TestJava
 
 					// The results default to a "results" folder in the system temp path unless a
 					// third argument is given.
-					string mapaResults		   = Path.Combine(errorFilePath, defaultMapaResults);
+					string mapaResults		   = Path.Combine(zacasnaMapa, defaultMapaResults);
 					if (args.Length == 3) {
 							mapaResults	    = args [2];
 					}
@@ -371,9 +369,9 @@ namespace TestJava
 						CompileParameters prevajanjeParam = new CompileParameters (studenti_na_disku [i].Path,
 							jdkId, javacOptions, javaOptions, izvedbaProgramov, timeout);
 						TestParameters testiranjeParam = new TestParameters (mapaTestiranje, 
-							mapaRez, singleTest, singleTestBarva, intervalTest, 
+							mapaRez, singleTest, singleTestIndex, intervalTest, 
 							testniInterval, testInterval, workers);
-						ReportParameters poročanjeParam = new ReportParameters (Echo.Limited, i + 1, zadnjice, нет_html_отчета);
+						ReportParameters poročanjeParam = new ReportParameters (Echo.Limited, i + 1, zadnjice, brezHtmlPorocila);
 
 							// 2. rezultati razredi:  testiranje z testnimi razredi
 							rezultatiTestov = TestWithTestClasses(testClassPattern, prevajanjeParam, testiranjeParam,poročanjeParam);
@@ -405,9 +403,9 @@ namespace TestJava
 						CompileParameters prevajanjeParam = new CompileParameters (candidateFilePath,
 							jdkId, javacOptions, javaOptions, izvedbaProgramov, timeout);
 						TestParameters testiranjeParam = new TestParameters (mapaTestiranje, 
-							mapaRez, singleTest, singleTestBarva, intervalTest, 
+							mapaRez, singleTest, singleTestIndex, intervalTest, 
 							testniInterval, testInterval, workers);
-						ReportParameters poročanjeParam = new ReportParameters (Echo.Limited, i + 1, zadnjice, нет_html_отчета);
+						ReportParameters poročanjeParam = new ReportParameters (Echo.Limited, i + 1, zadnjice, brezHtmlPorocila);
 
 							rezultatiTestov = TestInputOutputProcedure(
 													prevajanjeParam,	// parametri izvedbe
@@ -476,7 +474,7 @@ namespace TestJava
 					}
 
 
-				if (!нет_html_отчета) {
+				if (!brezHtmlPorocila) {
 						HtmlAssessmentReport ocena  = new HtmlAssessmentReport(porociloOcenjevanja, porociloOcenjevanjaCsv,
 						mapaResults, studenti_na_disku, versionTestClasses, ime_dn, brez_šifrantov);
 					ocena.generate();
@@ -493,7 +491,7 @@ namespace TestJava
 
 			string mapa  = args [0];
 
-				ReportParameters poročanjeParams = new ReportParameters(Echo.On, -1, null, нет_html_отчета, skazvisiti_времена_выполнения);
+				ReportParameters poročanjeParams = new ReportParameters(Echo.On, -1, null, brezHtmlPorocila, prikaziCaseIzvajanja);
 
 			// A folder means testing with test classes, and anything else means a single program
 			// tested by input and output.
@@ -508,15 +506,14 @@ namespace TestJava
 				// zaznamo testne razrede in izvedemo testiranje
 				var mapaTesti   = args [1];
 
-				string errorFilePath1  = Path.GetTempPath();
-				var mapaResults = Path.Combine (errorFilePath1, defaultMapaResults);
+				var mapaResults = Path.Combine (zacasnaMapa, defaultMapaResults);
 				if (args.Length == 3) {
 					mapaResults = args [2];
 				}
 
 					CompileParameters prevajanjeParams = new CompileParameters (mapa, jdkId, javacOptions, javaOptions, izvedbaProgramov, timeout);
 					TestParameters testiranjeParams    = new TestParameters (mapaTesti, mapaResults, singleTest,
-					singleTestBarva, intervalTest, testniInterval, testInterval, workers);
+					singleTestIndex, intervalTest, testniInterval, testInterval, workers);
 
 
 					Stopwatch time = Stopwatch.StartNew();
@@ -524,7 +521,7 @@ namespace TestJava
 					time.Stop();
 					var trajanje = time.ElapsedMilliseconds;
 
-				if (skazvisiti_времена_выполнения)
+				if (prikaziCaseIzvajanja)
 				    Console.WriteLine ("Cas: {0:#,###,###.##}", Common.FormatTime(trajanje));
 
 				if (rezultati == null) {
@@ -558,15 +555,14 @@ namespace TestJava
 
 
 			// privzeto ime mape /%temp%/results
-			errorFilePath		   = Path.GetTempPath();
-			string mapaResults1    = Path.Combine (errorFilePath, defaultMapaResults);
+			string mapaResults1    = Path.Combine (zacasnaMapa, defaultMapaResults);
 			if (args.Length == 3) {
 				mapaResults1 = args [2];
 			}
 	
              CompileParameters prevajanjeParams1    = new CompileParameters (mapa, jdkId, javacOptions, javaOptions, izvedbaProgramov, timeout);
              TestParameters testiranjeParams1       = new TestParameters (mapaTestov, mapaResults1, singleTest, 			
-				 singleTestBarva, intervalTest, testniInterval, testInterval, workers);
+				 singleTestIndex, intervalTest, testniInterval, testInterval, workers);
 
 				Stopwatch time1 = Stopwatch.StartNew();
 				TestInputOutputProcedure(prevajanjeParams1, testiranjeParams1, poročanjeParams);
@@ -574,7 +570,7 @@ namespace TestJava
 				time1.Stop();
 				var trajanje1 = time1.ElapsedMilliseconds;
 
-				if (skazvisiti_времена_выполнения)
+				if (prikaziCaseIzvajanja)
 					Console.WriteLine("Cas: {0:#,###,###.##}", Common.FormatTime(trajanje1));
 
 			}
@@ -617,7 +613,7 @@ namespace TestJava
 
 			ProcessStartInfo procStartInfo = new ProcessStartInfo ();
 
-			// дополнительные параметры JRE и classpath
+			// dodatni parametri JRE in classpath
 			string path = Path.GetDirectoryName (sourceProgram);
 			string quotedPath = Files.QuotedPath(path);
 			// An empty directory gives "." as the classpath. Anything else is made absolute, so
@@ -629,13 +625,13 @@ namespace TestJava
 			}
 
 			string interpreterOptions = ProcessInterpreterOptions(
-										javaOptions,	// настройки из пакета
-										quotedPath,		// путь к classpath
-										classFile);		// классы для classpath
+										javaOptions,	// nastavitve iz paketa
+										quotedPath,		// pot za classpath
+										classFile);		// razredi za classpath
 
 			procStartInfo.Arguments = interpreterOptions;
 
-			// рабочая папка программы
+			// delovna mapa programa
 			string pwd = Path.GetDirectoryName (sourceProgram);
 			// A separator is added only when the program has a directory part. An empty string
 			// leaves the working directory empty.
@@ -644,17 +640,17 @@ namespace TestJava
 
 			procStartInfo.WorkingDirectory = pwd;
 
-			// настройки запуска приложения
+			// nastavitve zagona programa
 			procStartInfo.FileName = executable;
 			procStartInfo.UseShellExecute 			   = false;
 			procStartInfo.WindowStyle 				   = ProcessWindowStyle.Hidden;
 
-			// перенаправление ввода - вывода
+			// preusmeritev vhoda in izhoda
 			procStartInfo.RedirectStandardInput = true;
 			procStartInfo.RedirectStandardOutput = true;
 			procStartInfo.RedirectStandardError  = true;
 
-			// выполнение программы
+			// izvajanje programa
 			try {
 
 				Process proc = new System.Diagnostics.Process {
@@ -668,7 +664,7 @@ namespace TestJava
 
 				proc.Start ();
 
-				// передача входных данных
+				// prenos vhodnih podatkov
 				StreamWriter inputStream = proc.StandardInput;
 
 				// These four statics are shared by every call. They are reset after Start, and the
@@ -678,7 +674,7 @@ namespace TestJava
 				candidateOutput = "";
 				stdErrorOutput = "";
 
-				// запуск асинхронного чтения
+				// zagon asinhronega branja
 				proc.BeginOutputReadLine ();
 				proc.BeginErrorReadLine ();
 
@@ -687,12 +683,12 @@ namespace TestJava
 				bool abnormalExit		= false;
 				bool streamException	= false;
 
-				// взвод контроллера времени выполнения
+				// zagon kontrolerja casa izvajanja
 				ProcessChecker checker   = new ProcessChecker(proc, iTestCase + 1, SystemInfo.IsLinux, timeout);
 				Thread procCheck 		 = new Thread(new ThreadStart(checker.CheckProcessStatus));
 				procCheck.Start ();
 
-				// передача входных данных в stdin процесса
+				// prenos vhodnih podatkov na stdin procesa
 				string input = null;
 				if (inputDetected) {
 					string inputFile = testFile;
@@ -700,10 +696,10 @@ namespace TestJava
 					input = sr3.ReadToEnd ();
 					sr3.Close ();
 
-					// в linux этот способ почему-то вызывал исключение в системе
+					// v linuxu je ta nacin iz nekega razloga sprozil izjemo v sistemu
 					if (SystemInfo.IsLinux) {
 						try {
-							inputStream.AutoFlush = true;	// без этого программа может зависнуть
+							inputStream.AutoFlush = true;	// brez tega se program lahko ustavi
 							inputStream.Write (input);
 							inputStream.Close ();
 						} catch (IOException) {
@@ -715,7 +711,7 @@ namespace TestJava
 					}
 				}
 
-				// ожидание завершения процесса
+				// cakanje na konec procesa
 				proc.WaitForExit ();
 				int timeoutCode = proc.ExitCode;
 
@@ -770,7 +766,7 @@ namespace TestJava
 				procCheck.Join ();
 				bool procesTimeouted = checker.processTimeouted ();
 
-				// выдаём на консоль информацию о тесте
+				// izpis podatkov o testu na konzolo
 				if (echo == Echo.On)
 					Console.Write (Path.GetFileName (testFile) + "... ");
 
@@ -868,7 +864,7 @@ namespace TestJava
 				Echo   echo					  = reportParams.Echo;
 				int    procesnaSt			  = reportParams.ReportSequence;
 				string[] zaznamProcesa		  = reportParams.ReportID;
-				bool   нет_html_отчета        = reportParams.WithoutHtmlReport;
+				bool   brezHtmlPorocila        = reportParams.WithoutHtmlReport;
 
 				// predpostavimo da ima testni primer datotečne vhode
 				bool inputTests = true;
@@ -969,7 +965,7 @@ namespace TestJava
 				// preveri ali imamo vhode
 				int steviloVhodov  		 = -1;
 				string[] datotekeVhodov  = Files.GetTestFiles(mapaTestiranje, Parametri.VhodPattern);
-				// если нет файлов с указанием имени входного файла - будут браться *.in
+				// ce ni datotek z vzorcem imena vhodov, se vzamejo *.in
 				if (datotekeVhodov == null || datotekeVhodov.Length == 0) {
 					datotekeVhodov  = Files.GetTestFiles (mapaTestiranje, Parametri.LegacyVhodPattern);
 				}
@@ -1008,7 +1004,7 @@ namespace TestJava
 				}
 
 
-				// заголовок
+				// glava
 				if (echo == Echo.On) {
 					if (!singleTest) {
 						if (mapaTestiranje.Equals (mapaRezultati)) {
@@ -1173,7 +1169,7 @@ namespace TestJava
 			}
 		
 			// html poročilo
-			if (!нет_html_отчета) {
+			if (!brezHtmlPorocila) {
 				HtmlReport poročilo = new HtmlReport(porociloPath, rezultatiTestov, timeout, javaFileName,
 													procesnaSt, zaznamProcesa);
 				poročilo.generate();
@@ -1221,7 +1217,7 @@ namespace TestJava
 				Echo   echo					  = reportParams.Echo;
 				int    procesnaSt			  = reportParams.ReportSequence;
 				string[] zaznamProcesa		  = reportParams.ReportID;
-				bool   нет_html_отчета        = reportParams.WithoutHtmlReport;
+				bool   brezHtmlPorocila        = reportParams.WithoutHtmlReport;
 
 				if (Directory.Exists(path)) {
 
@@ -1311,14 +1307,14 @@ namespace TestJava
 						}
 					}
 
-					// поиск проекта и testClass файлов
+					// iskanje projekta in datotek testnih razredov
 					DirectoryInfo source    	 = new DirectoryInfo(path);
 					DirectoryInfo destination	 = new DirectoryInfo(mapa);
 
-					// файлы проекта
+					// datoteke projekta
 					Files.Copy(source, destination, testClassExtension, true);
 
-					// тестовые программы
+					// testni programi
 							DirectoryInfo sourceTests = new DirectoryInfo(mapaTestiranje);
 					Files.Copy (sourceTests, destination, testProgramPattern, true);
 
@@ -1508,7 +1504,7 @@ namespace TestJava
 			}
 
 			// html poročilo
-			if (!нет_html_отчета) {
+			if (!brezHtmlPorocila) {
 				HtmlReport poročilo = new HtmlReport(htmlReportPath, processResults, timeout,
 				null, procesnaSt, zaznamProcesa);
 				poročilo.generate();
@@ -1529,11 +1525,11 @@ namespace TestJava
 	    }
 
 	/// <summary>
-	/// Detecteert het type .java bestand.
+	/// Ugotovi vrsto datoteke .java.
 	/// </summary>
-	/// <returns><c>true</c>, if image test class was ised, <c>false</c> otherwise.</returns>
+	/// <returns><c>true</c>, if it is an image test class, <c>false</c> otherwise.</returns>
 	/// <param name="javaSource">Program code.</param>
-	/// <param name="expression">Re expression.</param>
+	/// <param name="expression">Regular expression.</param>
 	static bool IsImageTestClass(string javaSource, string expression) {
 
 		MatchCollection mc = Regex.Matches(javaSource, expression);
