@@ -53,14 +53,14 @@ namespace TestJava
             string legacyVhodTestPattern = string.Format("^{0}$", Parametri.LegacyVhodPattern.Replace("*", "\\d{2}"));
             string legacyOutputTestPattern = string.Format("^{0}$", Parametri.LegacyReferenceOutputPattern.Replace("*", "\\d{2}"));
 
-            Regex legacyVhodtRegex = new Regex(legacyVhodTestPattern);
+            Regex legacyVhodRegex = new Regex(legacyVhodTestPattern);
             Regex legacyOutputRegex = new Regex(legacyOutputTestPattern);
 
             bool padec = true;
             if (vhodRegex.IsMatch(fileName) || outputRegex.IsMatch(fileName) || testProgramRegex.IsMatch(fileName)) padec = false;
 
             // stara imena testnih primerov so tudi veljavna
-            if (legacyVhodtRegex.IsMatch(fileName) || legacyOutputRegex.IsMatch(fileName)) padec = false;
+            if (legacyVhodRegex.IsMatch(fileName) || legacyOutputRegex.IsMatch(fileName)) padec = false;
 
 
             int firstNumberIndex = -1;

@@ -1627,26 +1627,26 @@ namespace TestJava
 	public static string GetStevilkaTesta (string fileName) {
 		// oblika Vzorec (1 dig)
 		string digits = "0123456789";
-		string pattern1 = String.Format("^{0}$", Parametri.VhodPattern.Replace("*", "\\d{2}"));
-		string pattern2 = String.Format("^{0}$", Parametri.ReferenceOutputPattern.Replace("*", "\\d{2}"));
-		string pattern3 = String.Format ("^{0}$", Parametri.DefaultTestProgramPattern.Replace ("*", "\\d{2}"));
-		Regex re11 = new Regex(pattern1);
-		Regex re21 = new Regex(pattern2);
-		Regex reTest4 = new Regex(pattern3);
+		string vhodTestPattern = String.Format("^{0}$", Parametri.VhodPattern.Replace("*", "\\d{2}"));
+		string outputTestPattern = String.Format("^{0}$", Parametri.ReferenceOutputPattern.Replace("*", "\\d{2}"));
+		string programTestPattern = String.Format ("^{0}$", Parametri.DefaultTestProgramPattern.Replace ("*", "\\d{2}"));
+		Regex vhodRegex = new Regex(vhodTestPattern);
+		Regex outputRegex = new Regex(outputTestPattern);
+		Regex testProgramRegex = new Regex(programTestPattern);
 
 		// starejši vzorci imen
-		string patternLegacy5 = String.Format("^{0}$", Parametri.LegacyVhodPattern.Replace("*", "\\d{2}"));
-		string patternLegacy6 = String.Format("^{0}$", Parametri.LegacyReferenceOutputPattern.Replace("*", "\\d{2}"));
-		Regex reLegacy7 = new Regex(patternLegacy5);
-		Regex reLegacy8 = new Regex(patternLegacy6);
+		string legacyVhodTestPattern = String.Format("^{0}$", Parametri.LegacyVhodPattern.Replace("*", "\\d{2}"));
+		string legacyOutputTestPattern = String.Format("^{0}$", Parametri.LegacyReferenceOutputPattern.Replace("*", "\\d{2}"));
+		Regex legacyVhodRegex = new Regex(legacyVhodTestPattern);
+		Regex legacyOutputRegex = new Regex(legacyOutputTestPattern);
 
 		// ime datoteke mora ustrezati enemu od vzorcev
 		bool neustrezno = true;
-		if (re11.IsMatch (fileName) || re21.IsMatch (fileName) || reTest4.IsMatch (fileName)) {
+		if (vhodRegex.IsMatch (fileName) || outputRegex.IsMatch (fileName) || testProgramRegex.IsMatch (fileName)) {
 			neustrezno = false;
 		}
 
-		if (reLegacy7.IsMatch(fileName) || reLegacy8.IsMatch(fileName)) {
+		if (legacyVhodRegex.IsMatch(fileName) || legacyOutputRegex.IsMatch(fileName)) {
 			neustrezno = false;
 		}
 
