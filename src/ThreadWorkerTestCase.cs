@@ -90,8 +90,7 @@ namespace TestJava {
             if (!delovnaMapaQExp.Equals(".")) {
                 delovnaMapaQExp = Files.QuotedPath(Path.GetFullPath(delovnaMapa));
             }
-            string tmpOptions = Program.ProcessInterpreterOptions(interpreterOptions, delovnaMapaQExp, classFile);
-            string finalArguments = tmpOptions;
+            string finalArguments = Program.ProcessInterpreterOptions(interpreterOptions, delovnaMapaQExp, classFile);
             if (testArguments != null && testArguments.Length > 0) finalArguments += " " + testArguments;
             proc.Arguments = finalArguments;
             string workDir = Path.GetDirectoryName(mainJavaFile);
@@ -115,7 +114,7 @@ namespace TestJava {
                 process.Exited += new EventHandler(TestExitHandler);
 
                 process.Start();
-                StreamWriter toA = process.StandardInput;
+                StreamWriter inputStream = process.StandardInput;
 
                 // The counters and buffers are reset after Start but before BeginOutputReadLine,
                 // so no event has appended to them yet.
@@ -136,17 +135,16 @@ namespace TestJava {
                 workingThread.Start();
                 string testInput = null;
                 if (inputDetected) {
-                    string datotekaTestneVhodneVrednosti = testFile;
-                    StreamReader testInputStream = new StreamReader(datotekaTestneVhodneVrednosti);
+                    StreamReader testInputStream = new StreamReader(testFile);
                     testInput = testInputStream.ReadToEnd();
                     testInputStream.Close();
                     // A write to a process that has already exited can throw IOException; it is
                     // recorded as a broken pipe, and Close is then skipped at the end.
                     if (SystemInfo.IsLinux) {
                         try {
-                            toA.AutoFlush = true;
-                            toA.Write(testInput);
-                            toA.Close();
+                            inputStream.AutoFlush = true;
+                            inputStream.Write(testInput);
+                            inputStream.Close();
                         }
                         catch (IOException) {
                             brokenPipe = true;
@@ -154,8 +152,8 @@ namespace TestJava {
                     }
                     else {
                         try {
-                            toA.Write(testInput);
-                            toA.Close();
+                            inputStream.Write(testInput);
+                            inputStream.Close();
                         }
                         catch (IOException) {
                             brokenPipe = true;
@@ -208,23 +206,21 @@ namespace TestJava {
                 // covers the whole run.
                 watchdog.RequestStop();
                 workingThread.Join();
-                bool timeout1 = watchdog.processTimeouted();
+                bool killedByWatchdog = watchdog.processTimeouted();
                 izvedbeniCasMilis = watchdog.IzvedbeniCasMilis;
 
                 candidateOutput = candidateOutput.Replace("\r\n", "\n"); // due to cross platform differences
-                ConsoleColor savedTextColor = Console.ForegroundColor;
-                ConsoleColor napakaBarvaStevilke = Console.ForegroundColor;
 
                 int statusExit = 0;
                 // Success needs no timeout from either check, no error exit and an exact match
                 // once both sides use "\n". A timeout takes priority over a runtime error, and
                 // that over a wrong answer.
-                if (!timeout1 && !timeouted && !errorEnd && candidateOutput.Equals(referenceOutput)) {
+                if (!killedByWatchdog && !timeouted && !errorEnd && candidateOutput.Equals(referenceOutput)) {
                     testSuccess = true;
                     testSuccessCode = ExecutionCode.OK;
                     statusExit = (int)ExecutionCode.OK;
                 }
-                else if (timeout1 | timeouted) {
+                else if (killedByWatchdog | timeouted) {
                     statusExit = (int)ExecutionCode.Timeout;
                     testSuccessCode = ExecutionCode.Timeout;
                 }

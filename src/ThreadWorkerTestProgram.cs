@@ -100,12 +100,12 @@ namespace TestJava {
             } else {
                 String dat = null;
                 try {
-                    using (StreamReader shtream = new StreamReader(javaTestProgramFull)) {
-                        dat = shtream.ReadToEnd();
+                    using (StreamReader stream = new StreamReader(javaTestProgramFull)) {
+                        dat = stream.ReadToEnd();
                         // The test is marked as graphics when the source matches the
                         // paint-component pattern; otherwise it stays Methods.
-                        bool isInputTestClass = IsImageTestClass(dat, Parametri.PaintComponentExpression);
-                        if (isInputTestClass) this.vrstaTesta = VrstaTesta.Graphics;
+                        bool isImageTestClass = IsImageTestClass(dat, Parametri.PaintComponentExpression);
+                        if (isImageTestClass) this.vrstaTesta = VrstaTesta.Graphics;
                     }
                 }
                 catch (Exception e) {
@@ -115,12 +115,8 @@ namespace TestJava {
                     return;
                 }
 
-                String testerMainClassPath = mapaTestniProgrami;
-
                 JavaFile JavaHandler = new JavaFile(jdkJavaName, executionTimeout);
-                ReturnValue testResult = JavaHandler.Execute(javaTestProgramFull, classTestProgram, null, testerMainClassPath, resultsMapa, iTestCase, vrstaTesta, testProgramPattern);
-                ConsoleColor savedTextColor = Console.ForegroundColor;
-                ConsoleColor napakaBarvaStevilke = Console.ForegroundColor;
+                ReturnValue testResult = JavaHandler.Execute(javaTestProgramFull, classTestProgram, null, mapaTestniProgrami, resultsMapa, iTestCase, vrstaTesta, testProgramPattern);
 
                 this.izvedbeniCasMilis = testResult.IzvedbeniCas; // branje čas trajanja posameznega testa
 
