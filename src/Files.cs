@@ -24,7 +24,7 @@ namespace TestJava {
     public static string QuotedPath(string path) {
       // Trim the path, then, if it contains blank spaces and is not quoted yet, quote it
       string path_ = path.Trim();
-      if (path_.Equals("") || path_.Length == 0) return path_;
+      if (path_.Length == 0) return path_;
       // A path is quoted only if it has a space and does not already start with a quote, so it can
       // be passed as one command-line argument.
       if (path_.IndexOf(" ") != -1 && !path_.StartsWith("\""))
@@ -34,11 +34,9 @@ namespace TestJava {
     /// <summary>Get array of file names with a given extension from a given mapaFiles directory
     /// </summary>
     public static string[] GetFilesWithExtension(string mapaFiles, string extension) {
-      int stFiles = -1;
       string[] files = null;
       try {
-        files = (String[])Directory.GetFiles(mapaFiles, extension);
-        stFiles = files.Length;
+        files = Directory.GetFiles(mapaFiles, extension);
         IComparer comparer = new FileComparer();
         Array.Sort(files,0, files.Length, comparer);
       }
@@ -55,11 +53,9 @@ namespace TestJava {
     }
 
     public static string[] GetTestFiles(string mapaTestiFull, string pattern) {
-      int stFiles = -1;
       string[] files = null;
       try {
         files = Directory.GetFiles(mapaTestiFull, pattern);
-        stFiles = files.Length;
         IComparer comparer = new FileComparer();
         Array.Sort(files,0, files.Length, comparer);
       }
@@ -105,10 +101,7 @@ namespace TestJava {
         // Detecting that directories are the same
         return;
       }
-      int i = 0;
-
       foreach (System.IO.FileInfo fileInfo in sourceDir.GetFiles(searchPattern)) {
-        i++;
         string destFile = System.IO.Path.Combine(targetDir.FullName, fileInfo.Name);
         fileInfo.CopyTo(destFile, prepisi);
       }
@@ -141,7 +134,6 @@ namespace TestJava {
 
         MatchCollection coll = Regex.Matches(fileName, regExprogram);
         if (coll.Count == 1) {
-          Match m = coll[0];
           // The digit run directly before the dot must occur only once in the name; otherwise the
           // process exits.
           MatchCollection collGlob = Regex.Matches(fileName, regExGlobPattern);
@@ -192,11 +184,9 @@ namespace TestJava {
       List<Student> foldersSorted = new List<Student>();
       for (int i = 0; i < directories.Length; i++) {
         string path = directories[i];
-        string fileName = Path.GetDirectoryName(path);
         DirectoryInfo di = new DirectoryInfo(path);
 
-        fileName = di.Name;
-        foldersSorted.Add(new Student(path, fileName));
+        foldersSorted.Add(new Student(path, di.Name));
       }
 
       return foldersSorted;
@@ -226,7 +216,6 @@ namespace TestJava {
       foreach (string fileName in fileNames) {
         MatchCollection coll = Regex.Matches(fileName, regExprogram);
         if (coll.Count == 1) {
-          Match m = coll[0];
           fileNameMatches.Add(fileName);
         }
       }
@@ -281,9 +270,8 @@ namespace TestJava {
                   continue;
                 }
                 try {
-                  string key = string.Format("{0}", data[3]);
                   // A duplicate key aborts the whole read instead of keeping either record.
-                  studentsCredentials.Add(key, data);
+                  studentsCredentials.Add(data[3], data);
                 }
                 catch (ArgumentException) {
                   string message2 = string.Format("[Napaka | {0}]: Podvojen zapis. Kljuc = \"{1}\" ze obstaja.", fileName, data[3]);

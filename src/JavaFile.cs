@@ -279,8 +279,7 @@ namespace TestJava
 
                 if (inputTestFile != null)
                 {
-                    string testFile = inputTestFile;
-                    StreamReader txtFileReader = new StreamReader(testFile);
+                    StreamReader txtFileReader = new StreamReader(inputTestFile);
                     string vhodniPodatki = txtFileReader.ReadToEnd();
                     txtFileReader.Close();
                     
@@ -423,7 +422,7 @@ namespace TestJava
                             if (!outputC.EndsWith(Path.DirectorySeparatorChar.ToString())) outputC += Path.DirectorySeparatorChar;
                             outputC += imeSlike;
 
-                            string imeSlike2 = folderReferenceTesti;
+                            string imeReferencneSlike = folderReferenceTesti;
 
                             /* --- move image ---- */
                             FileInfo result = new FileInfo(folderJavaApp.Trim().Equals("") ? "." : folderJavaApp);
@@ -445,13 +444,13 @@ namespace TestJava
                             }
 
                             Slika candidateImage = Slika.readFromFile(outputC);
-                            Slika referenceImage = Slika.readFromFile(imeSlike2);
+                            Slika referenceImage = Slika.readFromFile(imeReferencneSlike);
 
                             if (candidateImage == null || referenceImage == null)
                             {
                                 // A missing image returns early, so proc.Close below is skipped
                                 // for this path.
-                                return new ReturnValue(ProcessResult.TestCaseMissing, "Manjka slika", outputC +" "+  imeSlike2);
+                                return new ReturnValue(ProcessResult.TestCaseMissing, "Manjka slika", outputC +" "+  imeReferencneSlike);
                             }
 
                             double frac = candidateImage.primerjajSliki(referenceImage);
@@ -459,7 +458,7 @@ namespace TestJava
                             int[] resolution = {referenceImage.Width, referenceImage.Height};
 
                             exitCodeResult = ProcessResult.OK;
-                            return new ImageReturnValue(exitCodeResult, outputC, imeSlike2, resolution, frac, izvedbeniCasMili);
+                            return new ImageReturnValue(exitCodeResult, outputC, imeReferencneSlike, resolution, frac, izvedbeniCasMili);
                         }
 
                 }

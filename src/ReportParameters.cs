@@ -9,7 +9,7 @@ namespace TestJava
         private int reportSequence;
         private string[] reportID;
         private bool noHtmlReport;
-        private bool displayExectutionTimes;
+        private bool displayExecutionTimes;
         /// <summary>
         /// Without an explicit value, execution times are not displayed.
         /// </summary>
@@ -20,16 +20,13 @@ namespace TestJava
             reportSequence = sequence;
             this.reportID = reportID;
             this.noHtmlReport = brezHtmlPorocila;
-            // This assignment is overwritten on the next line, so displayTimes alone decides the
-            // value.
-            this.displayExectutionTimes = false;
-            this.displayExectutionTimes = displayTimes;
+            this.displayExecutionTimes = displayTimes;
         }
         public Echo Echo { get { return echo; } }
         public int ReportSequence { get { return reportSequence; } }
         public string[] ReportID { get { return reportID; } }
         public bool WithoutHtmlReport { get { return noHtmlReport; } }
-        public bool DisplayExecutionTimes { get { return displayExectutionTimes; } }
+        public bool DisplayExecutionTimes { get { return displayExecutionTimes; } }
         /// <summary>
         /// Builds a multi-line text of the settings. A null reportID prints "-", and each ID is
         /// followed by ", ", including the last. DisplayExecutionTimes is not included.
