@@ -72,14 +72,14 @@ namespace TestJava
         /// stevilkaNaloge is shown after the program name in the page title. A value of -1 means no
         /// number is printed.
         /// </summary>
-        public HtmlAssessmentReport(string path, string csvPath, string pathResults, List<Student> student, int assesmentType, string imePrograma, bool brezPriimkovImen, int stevilkaNaloge)
+        public HtmlAssessmentReport(string path, string csvPath, string pathResults, List<Student> student, int assessmentType, string imePrograma, bool brezPriimkovImen, int stevilkaNaloge)
         {
             fileName = path;
             csvFileName = csvPath;
             this.resultsContainerMapa = pathResults;
 
             this.student = student;
-            this.assessmentType = assesmentType;
+            this.assessmentType = assessmentType;
 
             this.imePrograma = imePrograma;
             this.stevilkaNaloge = stevilkaNaloge;
@@ -98,8 +98,8 @@ namespace TestJava
         /// <summary>
         /// This overload passes -1 as the task number, so the title carries no number.
         /// </summary>
-        public HtmlAssessmentReport(string path, string csvPath, string pathResults, List<Student> student, int assesmentType, string imePrograma, bool brezPriimkovImen) 
-            : this(path, csvPath, pathResults, student, assesmentType, imePrograma, brezPriimkovImen, -1) { }
+        public HtmlAssessmentReport(string path, string csvPath, string pathResults, List<Student> student, int assessmentType, string imePrograma, bool brezPriimkovImen) 
+            : this(path, csvPath, pathResults, student, assessmentType, imePrograma, brezPriimkovImen, -1) { }
 
 
         /// <summary>
@@ -131,8 +131,8 @@ namespace TestJava
         /// </summary>
         private void writeHead()
         {
-            string c1 = ColorOK; 
-            string c2 = "#000000";
+            string barvaOzadja = ColorOK; 
+            string barvaPisave = "#000000";
             string ime = "metod programa";
             // The program name is HTML-encoded before it goes into the title. When it is null, the
             // generic "metod programa" text is used instead.
@@ -207,10 +207,10 @@ namespace TestJava
                 w.WriteLine(@"            #grad2 {");
                 // These are format strings with a {0} placeholder, so any literal brace added to
                 // them must be doubled.
-                w.WriteLine(@"                background: -webkit-linear-gradient(left, {0} , white);", c1);
-                w.WriteLine(@"                background: -o-linear-gradient(right, {0}, white);", c1);
-                w.WriteLine(@"                background: -moz-linear-gradient(right, {0}, white);", c1);
-                w.WriteLine(@"                background: linear-gradient(to right, {0} , white);", c1);
+                w.WriteLine(@"                background: -webkit-linear-gradient(left, {0} , white);", barvaOzadja);
+                w.WriteLine(@"                background: -o-linear-gradient(right, {0}, white);", barvaOzadja);
+                w.WriteLine(@"                background: -moz-linear-gradient(right, {0}, white);", barvaOzadja);
+                w.WriteLine(@"                background: linear-gradient(to right, {0} , white);", barvaOzadja);
                 w.WriteLine(@"            }");
                 w.WriteLine(@"            .capSlika { display:block; height: 25px; margin:0 auto; font-size: 1.0em; text-align: left; }");
                 w.WriteLine(@"            .dborder { padding: 0px; border: 1px solid #CACACA; }");
@@ -222,7 +222,7 @@ namespace TestJava
                 w.WriteLine(@"        <a name=""top""></a>");
                 // A task number of -1 leaves this empty, so the title ends after the program name.
                 string nalogaStr = (stevilkaNaloge == -1) ? "" : string.Format("{0}", stevilkaNaloge);
-                w.WriteLine(@"        <h1 id=""grad2"" style=""padding: 10px; border: 0px solid black; color: {0};"">Rezultati preverjanja - {1} {2}</h1>", c2, ime, nalogaStr);
+                w.WriteLine(@"        <h1 id=""grad2"" style=""padding: 10px; border: 0px solid black; color: {0};"">Rezultati preverjanja - {1} {2}</h1>", barvaPisave, ime, nalogaStr);
                 w.WriteLine(@"        <div style=""height: 20px""></div>");
                 w.WriteLine(@"        <a name=""summary""></a>");
             }
@@ -251,34 +251,34 @@ namespace TestJava
                             
                 string steviloRaziskani = (assessmentType == (int)Settings.AssessmentType.TEST_FILES) ? "vhod / izhod" : "testni razredi";
                 w.WriteLine(@"        <h2>Število nalog: {0}</h2>", steviloTestov);
-                // preostali is the number of groups, rounded up. For example, 45 students at 20
+                // steviloSkupin is the number of groups, rounded up. For example, 45 students at 20
                 // per table give 3 groups.
-                int preostali = (int)Math.Ceiling(((double)student.Count / Parametri.SteviloStudentovNaTabelo));
+                int steviloSkupin = (int)Math.Ceiling(((double)student.Count / Parametri.SteviloStudentovNaTabelo));
                 // The outer loop count is the number of grid rows: groups divided by
                 // SteviloTestovNaVrstico, rounded up. With 3 groups and 10 per row this is 1 row.
                 // The variable test counts groups across all rows, so link numbering continues
                 // from row to row.
-                for (int i = (Parametri.SteviloTestovNaVrstico - 1 + preostali) / Parametri.SteviloTestovNaVrstico, test = 0, j = 0; j < i; j++)
+                for (int i = (Parametri.SteviloTestovNaVrstico - 1 + steviloSkupin) / Parametri.SteviloTestovNaVrstico, test = 0, j = 0; j < i; j++)
                 {
                     w.WriteLine(@"        <table id=""nasredini"" class=""tableBase tableResults"">");
                     w.WriteLine(@"            <tbody>");
                     w.WriteLine(@"                <tr>");
                     int zacetek = j * Parametri.SteviloTestovNaVrstico;
                     int zadnji = zacetek + Parametri.SteviloTestovNaVrstico;
-                    // The last row stops at preostali, so it may hold fewer cells than a full row.
-                    for (int k = zacetek; k < preostali && k < zadnji; k++)
+                    // The last row stops at steviloSkupin, so it may hold fewer cells than a full row.
+                    for (int k = zacetek; k < steviloSkupin && k < zadnji; k++)
                     {
                         string cssClass = "hooverKazalo";
-                        int traaci = (test * Parametri.SteviloStudentovNaTabelo) + 1;
+                        int prviStudent = (test * Parametri.SteviloStudentovNaTabelo) + 1;
                         // The end of the last range is clamped to the student count. 45 students
                         // at 20 per table are labelled "1 - 20", "21 - 40" and "41 - 45".
-                        int konci = ((test + 1) * Parametri.SteviloStudentovNaTabelo);
-                        if (konci > student.Count) konci = student.Count;
-                        string vstavi2 = string.Format("{0} - {1}", traaci, konci);
+                        int zadnjiStudent = ((test + 1) * Parametri.SteviloStudentovNaTabelo);
+                        if (zadnjiStudent > student.Count) zadnjiStudent = student.Count;
+                        string obseg = string.Format("{0} - {1}", prviStudent, zadnjiStudent);
                         // The groupId{test} anchor targeted here is written by writeTestCases for
                         // group 0 and by writeTestCase for later groups. The numbering on both
                         // sides must stay the same.
-                        w.WriteLine(@"                <td class=""{0}""><a href=""#groupId{1}"">{2}</a></td>", cssClass, test, vstavi2);
+                        w.WriteLine(@"                <td class=""{0}""><a href=""#groupId{1}"">{2}</a></td>", cssClass, test, obseg);
                         test++;
                     }
                     w.WriteLine(@"                </tr>");
@@ -364,13 +364,13 @@ namespace TestJava
                 w.WriteLine(@"                    <td style=""font-size: 0.9em; padding: 4px; text-align: right; width: 50px;"">{0}.</td>", stStudenta);
                 // The folder link ends with the platform separator so it points at the directory
                 // itself. Both the href and the text are HTML-encoded.
-                string vstavi3 = string.Format("{0}{1}", s.Mapa, Path.DirectorySeparatorChar);
+                string mapaStudenta = string.Format("{0}{1}", s.Mapa, Path.DirectorySeparatorChar);
                 w.WriteLine(@"                    <td style=""font-size: 0.9em; padding: 4px; text-align: center; width: {0};"">", tableWidth[1]);
-                w.WriteLine(@"                    <a style=""color: black; text-decoration: none; font-size: 0.9em; font: normal 100%/1.0 DejaVu Sans, sans-serif; padding: 4px;"" href=""{0}"">{1}</a></td>", WebUtility.HtmlEncode(vstavi3), WebUtility.HtmlEncode(s.Mapa));
+                w.WriteLine(@"                    <a style=""color: black; text-decoration: none; font-size: 0.9em; font: normal 100%/1.0 DejaVu Sans, sans-serif; padding: 4px;"" href=""{0}"">{1}</a></td>", WebUtility.HtmlEncode(mapaStudenta), WebUtility.HtmlEncode(s.Mapa));
 
-                string priImeNekaj = "";
-                if (s.PriimekIme != null) priImeNekaj = WebUtility.HtmlEncode(s.PriimekIme);
-                w.WriteLine(@"                    <td style=""color: {0}; font-size: 0.9em; padding: 4px; text-align: left;"">{1}</td>", capclass, priImeNekaj);
+                string priimekIme = "";
+                if (s.PriimekIme != null) priimekIme = WebUtility.HtmlEncode(s.PriimekIme);
+                w.WriteLine(@"                    <td style=""color: {0}; font-size: 0.9em; padding: 4px; text-align: left;"">{1}</td>", capclass, priimekIme);
 
 
                 w.WriteLine(@"                    <td style=""color: {0}; font-size: 0.9em; padding: 4px; text-align: right; width: 100px;"">{1} / {2}</td>", capclass, s.VsotaIzvedenih, s.StIzvedenih);
@@ -565,8 +565,6 @@ namespace TestJava
             using (StreamWriter w = new StreamWriter(csvFileName))
             {
                 w.WriteLine("vpisna{0}id{0}ocena", Parametri.CsvExportSeparator);
-                int counter = 0;
-                int ocenjeni = 0;
                 foreach (Student s in this.student)
                 {
                     if (s.Assessed)
@@ -576,9 +574,7 @@ namespace TestJava
                             s.Mapa, 
                             s.UcilnicaID,
                             s.SteviloTock());
-                        ocenjeni++;
                     }
-                    counter++;
                 }
             }
         }

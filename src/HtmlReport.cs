@@ -140,7 +140,7 @@ namespace TestJava
         /// numbers, one output line per input line. Returns null for null input. The text is
         /// expected to be HTML-encoded already, because tags are inserted raw.
         /// </summary>
-        public static String HighlightJavaSystax(String javaCode)
+        public static String HighlightJavaSyntax(String javaCode)
         {
             if (javaCode == null)
                 return null;
@@ -584,7 +584,7 @@ namespace TestJava
             if (isSourceCode)
             {
                 String textIn2 = textIn.Replace("\t", "<tab>");
-                textIn2 = HighlightJavaSystax(textIn2);
+                textIn2 = HighlightJavaSyntax(textIn2);
                 // The input already contains "<br/>\r\n" line breaks from writeTestCase, so
                 // splitting on '\n' keeps the breaks and leaves a trailing '\r' on each line.
                 String[] lines = textIn2.Split('\n');
@@ -620,9 +620,7 @@ namespace TestJava
             }
             else
             {
-                String textIn2 = textIn.Replace(" ", "&nbsp;");
-                String textIn3 = textIn2.Replace("\t", "<tab>");
-                return textIn3;
+                return textIn.Replace(" ", "&nbsp;").Replace("\t", "<tab>");
             }
             return sb.ToString();
          }
