@@ -259,7 +259,7 @@ namespace TestJava
 				// BRANJE ŠIFRANTOV
 				Common.StudentsCredentialsResult data = Files.ReadStudentsCredentials (Parametri.StudentCredentialsCsv, mapaOcenjevanje);
 					Dictionary<string, string[]>	studentData			= data.Credentials;
-					int								izpuscenehVrstic	= data.SkippedRecords; 
+					int								izpuscenihVrstic	= data.SkippedRecords; 
 
 					bool brez_šifrantov = false;
 					if (studentData == null || studentData.Count == 0) {
@@ -301,7 +301,7 @@ namespace TestJava
 
 				// izpis parametrov ocenjevanja
 				Common.IzpisiParametreOcenjevanja (studenti_na_disku.Count, Student.MaxMoznoSteviloTock, Student.SortByAttribute,
-					ime_dn, nastavitev_kopiranje_programa, brez_šifrantov, izpuscenehVrstic, podatki.MatchingData, 
+					ime_dn, nastavitev_kopiranje_programa, brez_šifrantov, izpuscenihVrstic, podatki.MatchingData, 
 					verzijaTestnihPrimerov, workers);
 
 				// izpiši podatke ukazne postavke TJ
@@ -1053,16 +1053,16 @@ namespace TestJava
 
 				// In interpreted mode (execution type 1) the interpreter is the executable;
 				// otherwise the compiled path without extension is used.
-				string outputlogFileName = pathExecutable;
+				string executable = pathExecutable;
 				if (izvedba_programa == 1)
-					outputlogFileName = interpreter;
+					executable = interpreter;
 
 				// niti za testne primere
-				string out1 	    = Path.GetFileNameWithoutExtension(path).Replace (".java", "");
+				string imeRazreda 	    = Path.GetFileNameWithoutExtension(path).Replace (".java", "");
 				Thread[] t 		    = new Thread[workers];
 				ThreadWorkerTestCase[] testRunns  	= new ThreadWorkerTestCase[datotekeVhodov.Length];
-				int runs			= 0;
-				int runs2			= 0;
+				int uspesnih			= 0;
+				int izvedenih			= 0;
 
 				int interval_s		= 0;
 				int interval_e		= datotekeVhodov.Length;
@@ -1088,7 +1088,7 @@ namespace TestJava
 						int indexCounter = interval_s + i;
 						string testFile	 		  = datotekeVhodov [indexCounter];		// testni primer
 						string parameter 		  = parametriProgramov [indexCounter];	// argumenti programa
-						testRunns[indexCounter]   = new ThreadWorkerTestCase(compileParams, testParams, out1, outputlogFileName,
+						testRunns[indexCounter]   = new ThreadWorkerTestCase(compileParams, testParams, imeRazreda, executable,
 							indexCounter, parameter, testFile, inputTests, rezultatiTestov);
 						// The thread slot t[i] is reused for each batch. Results go into
 						// rezultatiTestov at the test's own index, so each thread writes a
@@ -1114,7 +1114,7 @@ namespace TestJava
 
 						if (echo == Echo.On) Console.Write (testRunns [indexCounter].ShortTestFileName() + "... ");
 							ExecutionCode testRunResult = testRunns [indexCounter].TestSuccessCode();
-						if (testRunResult == ExecutionCode.OK) runs++;
+						if (testRunResult == ExecutionCode.OK) uspesnih++;
 						long execTime = testRunns [indexCounter].IzvedbeniCas;
 
 						ConsoleColor foreground = Console.ForegroundColor;
@@ -1145,7 +1145,7 @@ namespace TestJava
 
 						Console.ResetColor ();
 
-						runs2++;
+						izvedenih++;
 
 					}
 					interval_s += steviloTestov;
@@ -1162,10 +1162,10 @@ namespace TestJava
 			}
 
 			if (echo == Echo.On) {
-				// runs2 counts the tests that were actually run. If nothing ran it is 0 and the
+				// izvedenih counts the tests that were actually run. If nothing ran it is 0 and the
 				// division gives NaN.
-				double c = Math.Round (100.0* (double)runs/runs2, 1);
-				Console.WriteLine ("\nRezutat: {0}/{1} ({2}%)", runs, runs2, c);
+				double c = Math.Round (100.0* (double)uspesnih/izvedenih, 1);
+				Console.WriteLine ("\nRezutat: {0}/{1} ({2}%)", uspesnih, izvedenih, c);
 			}
 		
 			// html poročilo
