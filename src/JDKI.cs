@@ -60,9 +60,9 @@ namespace TestJava
             int indz = jdkMapa.IndexOfAny(new char[] { '\\', '/' }, index + length);
             if (indz != -1)
             {
-                string verzijaPodnizStub = jdkMapa.Substring(index + length, indz - index - length);
+                string verzijaNiz = jdkMapa.Substring(index + length, indz - index - length);
 
-                string[] verzijaPodniz = verzijaPodnizStub.Split(new Char[] { '.', '_' });
+                string[] verzijaPodniz = verzijaNiz.Split(new Char[] { '.', '_' });
                 int hashVerzije = 0;
                 int parts = Math.Min(verzijaPodniz.Length, uteziVersionHash.Length);
                 string productVersion = "";

@@ -55,8 +55,8 @@ namespace TestJava {
 
         private double graphicScore;
 
-        public ThreadWorkerTestProgram(string tpp, CompileParameters compileParams, TestParameters testParams, string testProgramFullPath, int iTestCase, ProcessResult[] processResults, string resultsThreadFolder) {
-            testProgramPattern = tpp; // tpp - test program pattern
+        public ThreadWorkerTestProgram(string testProgramPattern, CompileParameters compileParams, TestParameters testParams, string testProgramFullPath, int iTestCase, ProcessResult[] processResults, string resultsThreadFolder) {
+            this.testProgramPattern = testProgramPattern;
             this.compileParams = compileParams;
             this.testParams = testParams;
             this.testProgramFullPath = testProgramFullPath;
